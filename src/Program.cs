@@ -69,8 +69,8 @@ namespace configurera2
                 {
                     try
                     {
-                        // Unlike setting, a missing hosts file is not created here; the exception
-                        // is swallowed silently.
+                        // Unlike setting, a missing hosts file is not created here but skipped in
+                        // silence; any other failure is printed, as in setting.
                         StreamReader reader = new StreamReader(Environment.GetEnvironmentVariable("windir") + @"\System32\drivers\etc\hosts");
                         string line = "";
                         List<string> linii = new List<string>();
@@ -89,8 +89,12 @@ namespace configurera2
                         }
                         writer.Close();
                     }
-                    catch
+                    catch (IOException e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
                     {
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.ToString());
                     }
                 }
             }
