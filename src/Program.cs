@@ -15,11 +15,11 @@ namespace configurera2
                 {
                     try
                     {
-                        string iip = "203.0.113.170";
+                        string address = "203.0.113.170";
                         // The initial address is always overwritten; if the lookup fails or
                         // returns nothing, the exception skips the whole hosts rewrite, so no
                         // entries are added.
-                        iip = Convert.ToString(Dns.GetHostAddresses("lobby.example")[0]).Trim();
+                        address = Convert.ToString(Dns.GetHostAddresses("lobby.example")[0]).Trim();
 
                         if (!File.Exists(Environment.GetEnvironmentVariable("windir") + @"\System32\drivers\etc\hosts"))
                         {
@@ -54,10 +54,10 @@ namespace configurera2
                         // per hostname, e.g. "address servserv.westwood.com".
                         using (StreamWriter sw = System.IO.File.AppendText(Environment.GetEnvironmentVariable("windir") + @"\System32\drivers\etc\hosts"))
                         {
-                            sw.WriteLine(iip + " servserv.westwood.com");
-                            sw.WriteLine(iip + " irc.westwood.com");
-                            sw.WriteLine(iip + " gameres.westwood.com");
-                            sw.WriteLine(iip + " apiregister.westwood.com");
+                            sw.WriteLine(address + " servserv.westwood.com");
+                            sw.WriteLine(address + " irc.westwood.com");
+                            sw.WriteLine(address + " gameres.westwood.com");
+                            sw.WriteLine(address + " apiregister.westwood.com");
                         }
                     }
                     catch (Exception e)
