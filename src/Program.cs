@@ -52,7 +52,7 @@ namespace configurera2
 
                         // Appending after the rewrite places the new mappings at the end, one line
                         // per hostname, e.g. "address servserv.westwood.com".
-                        using (StreamWriter sw = System.IO.File.AppendText(Environment.GetEnvironmentVariable("windir") + @"\System32\drivers\etc\hosts"))
+                        using (StreamWriter sw = File.AppendText(Environment.GetEnvironmentVariable("windir") + @"\System32\drivers\etc\hosts"))
                         {
                             sw.WriteLine(address + " servserv.westwood.com");
                             sw.WriteLine(address + " irc.westwood.com");
